@@ -58,6 +58,7 @@ namespace KBiAumcaBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
+            if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
             g_valueA = valueA; g_valueB = valueB;
             com = new ServiceWrapper<ServiceReference.IKBiAumcaWCF>(valueA, valueB).Channel;            
         }
@@ -87,11 +88,12 @@ namespace KBiAumcaBD
                 object value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return (value == null) ? DBNull.Value : value;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
+                // The server may already have applied the delta, so it is not sent again; the
+                // channel is rebuilt for the next call.
                 InicializaServer();
-                object value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (value == null) ? DBNull.Value : value;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -482,8 +484,8 @@ namespace KBiAumcaBD
         }
 
         /// <summary>
-        /// Retried once after a communication failure or timeout, which can run the statement twice
-        /// if the first request reached the server.
+        /// Retried once after a communication failure. After a timeout the statement may already
+        /// have run on the server, so the channel is rebuilt but the statement is not sent again.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {            
@@ -510,14 +512,10 @@ namespace KBiAumcaBD
                 pDataOUT = x;
                 return value;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                var Params = (object[])pDataIN;
-                object[] x;
-                var value = com.EjecutarSQL(Params, out x, out pStError);
-                pDataOUT = x;
-                return value;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

@@ -126,11 +126,17 @@ public class KBiAumcaTests : IDisposable
         object data, owner = null, parameters = DBNull.Value;
         string error;
         int errors, records;
+        var timeout = typeof(TimeoutException).FullName + Inactivity;
         Restart();
+        // A timed-out update may have reached the server: it is not sent again, the next call
+        // goes over the rebuilt channel.
+        Assert.Equal(timeout, Assert.Throws<COMException>(() => client.AS_ApplyUpdates("Replayed", new byte[] { 3 }, 0, out errors, ref owner)).Message);
+        Assert.Equal("Replayed:0", client.AS_GetParams("Replayed", ref owner));
+        Restart();
+        Assert.Equal(typeof(TimeoutException).FullName + "  " + Inactivity, Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "UPDATE T" }, out data, out error)).Message);
         Assert.Equal(0, client.EjecutarSQL(new object[] { "SELECT 1" }, out data, out error));
         Assert.Equal("luz", ((object[])data)[0]);
-        Restart();
-        Assert.Equal(DBNull.Value, client.AS_ApplyUpdates("Replayed", new byte[] { 3 }, 0, out errors, ref owner));
+        client.AS_ApplyUpdates("Replayed", new byte[] { 3 }, 0, out errors, ref owner);
         Restart();
         Assert.Equal(new byte[] { 3 }, client.AS_GetRecords("Replayed", -1, out records, 0, null, ref parameters, ref owner));
     }
