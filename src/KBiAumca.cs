@@ -109,14 +109,14 @@ namespace KBiAumcaBD
             // value is wrapped, for example DBNull → new object[] { "" } and 5 → new object[] { 5
             // }.
             if (Params is DBNull) {Params = ""; }            
-            var Params1 = ((Params is object[]) && (!(Params is DBNull))) ? (object[])Params : new object[] { Params };
+            var ParamsArray = ((Params is object[]) && (!(Params is DBNull))) ? (object[])Params : new object[] { Params };
 
             
             try
             {
-                object value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params1, ref OwnerData);
+                object value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ParamsArray, ref OwnerData);
                 // Params is reset to "" on return, so the caller never gets back the array the
-                // service sent through Params1.
+                // service sent through ParamsArray.
                 Params = "";
                 return value;
             }
@@ -127,14 +127,14 @@ namespace KBiAumcaBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params1, ref OwnerData);
+                object value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ParamsArray, ref OwnerData);
                 Params = "";
                 return value;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params1, ref OwnerData);             
+                object value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ParamsArray, ref OwnerData);             
                 Params = "";
                 return value;
             }
@@ -149,10 +149,10 @@ namespace KBiAumcaBD
             // Data must be an object[] unless it is DBNull, which is sent as { "" }. Any other
             // type throws InvalidCastException here, outside the try, so it reaches the caller
             // unwrapped.
-            var Data1 = ( !(Data is DBNull))? (object[]) Data :  new object[] { "" };
+            var DataArray = ( !(Data is DBNull))? (object[]) Data :  new object[] { "" };
             try
             {                
-                return com.AS_DataRequest(ProviderName, Data1);
+                return com.AS_DataRequest(ProviderName, DataArray);
             }
             catch (FaultException e)
             {
@@ -161,7 +161,7 @@ namespace KBiAumcaBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, Data1);
+                return com.AS_DataRequest(ProviderName, DataArray);
             }
             catch (TimeoutException e)
             {
@@ -292,9 +292,9 @@ namespace KBiAumcaBD
                 g_data_in = p_data_in;
                 // The cast sits inside the try, so a non-array input becomes a COMException.
                 Object[] Params = (object[])p_data_in;
-                object[] x;
-                var value = com.ProgramLogin(Params, out x,out p_txtError);
-                p_data_out = x;
+                object[] dataOut;
+                var value = com.ProgramLogin(Params, out dataOut,out p_txtError);
+                p_data_out = dataOut;
                 return value;
 
             }
@@ -330,9 +330,9 @@ namespace KBiAumcaBD
             
             try
             {
-                object[] x;
-                var value = com.Generic(Params, out x);
-                pDataOUT = x;
+                object[] dataOut;
+                var value = com.Generic(Params, out dataOut);
+                pDataOUT = dataOut;
                 return value; 
             }
             catch (FaultException e)
@@ -409,9 +409,9 @@ namespace KBiAumcaBD
             try
             {
                 var Params = (object[]) pArrPrograma;
-                object[] x;
-                com.BuscarPathProgramaArreglo(Params, pStParams, pStTipUsua, pStCodUsua, out x);
-                pDataOUT = x;                
+                object[] dataOut;
+                com.BuscarPathProgramaArreglo(Params, pStParams, pStTipUsua, pStCodUsua, out dataOut);
+                pDataOUT = dataOut;                
             }
             catch (FaultException e)
             {
@@ -492,9 +492,9 @@ namespace KBiAumcaBD
             try
             {
                 var Params = (object[])pDataIN;
-                object[] x;
-                var value =  com.EjecutarSQL(Params, out x, out pStError);
-                pDataOUT = x;
+                object[] dataOut;
+                var value =  com.EjecutarSQL(Params, out dataOut, out pStError);
+                pDataOUT = dataOut;
                 return value;
             }
             catch (FaultException e)
@@ -507,9 +507,9 @@ namespace KBiAumcaBD
                 // Params is re-cast because the variable from the try block is out of scope in the
                 // handler.
                 var Params = (object[])pDataIN;
-                object[] x;
-                var value = com.EjecutarSQL(Params, out x, out pStError);
-                pDataOUT = x;
+                object[] dataOut;
+                var value = com.EjecutarSQL(Params, out dataOut, out pStError);
+                pDataOUT = dataOut;
                 return value;
             }
             catch (TimeoutException e)
@@ -532,9 +532,9 @@ namespace KBiAumcaBD
             try
             {
                 var Params = (object[])pDataIn;
-                object[] x;
-                var value =  com.ManejoTransac(Params, out x, out pStError);
-                pDataOut = x;
+                object[] dataOut;
+                var value =  com.ManejoTransac(Params, out dataOut, out pStError);
+                pDataOut = dataOut;
                 return value;
             }
             catch (FaultException e)
