@@ -437,8 +437,7 @@ namespace KBiAumcaBD
             try
             {
                 var Params = (object[])pDataIN;
-                var value =  com.GenerarRMT(Params);
-                return value;
+                return com.GenerarRMT(Params);
             }
             catch (FaultException e)
             {
